@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DontDestroy : MonoBehaviour
+{
+    private void Awake()
+    {
+        // Keeps this object across scene loads; Unity applies this to root objects.
+        DontDestroyOnLoad(gameObject);
+    }
+}
