@@ -7,8 +7,8 @@ public class Health : MonoBehaviour
     public void OnTakeDamage(float damage)
     {
         health -= damage;
-        // Exactly zero does not trigger OnDeath; each later hit below zero sends it again.
-        if(health < 0)
+        // Zero and below send OnDeath, as Entity counts zero health as dead; each later hit sends it again.
+        if(health <= 0)
         {
             SendMessageUpwards("OnDeath", SendMessageOptions.DontRequireReceiver);
         }

@@ -1,0 +1,9 @@
+/// <summary>
+/// None until the game ends.
+/// </summary>
+public enum EndState
+{
+    None,
+    Win,
+    Lose
+}

@@ -1,0 +1,6 @@
+public enum EntityType
+{
+    Default,
+    Player,
+    Enemy
+}
