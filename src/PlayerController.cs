@@ -44,7 +44,7 @@ public class PlayerController : MonoBehaviour
         if (Direction.sqrMagnitude > 0)
         {
             transform.rotation = Quaternion.LookRotation(Direction, Vector3.up);
-            Move(Direction.normalized, MoveSpeed * Time.deltaTime, out RaycastHit Hit);
+            Move(Direction.normalized, MoveSpeed * Time.deltaTime, out _);
         }
 
         if (Input.GetButton("Attack"))
@@ -112,7 +112,7 @@ public class PlayerController : MonoBehaviour
             EndDash();
         }
 
-        Move(direction, KnockBackDistance, out RaycastHit Hit);
+        Move(direction, KnockBackDistance, out _);
     }
 
     private void OnWeaponHit(Entity Target)

@@ -74,10 +74,4 @@ public abstract class GameTest
         Engine.Run(seconds);
         Input.Buttons.Remove(button);
     }
-
-    protected static Player Place(Player player, float x, float z)
-    {
-        player.transform.position = new Vector3(x, 0, z);
-        return player;
-    }
 }
