@@ -419,9 +419,14 @@ public class Enemy : Entity
             Distance = Vector3.forward * Hit.distance;
 
             // Too close: turn in place instead of moving. This replaces the current action, so it
-            // also breaks off a dash or attack.
+            // also breaks off a dash or attack, with its sound and weapon.
             if(Hit.distance < ObstacleAvoidanceBuffer)
             {
+                Weapon.Deactivate();
+                if (CurrentAiAction == AiAction.Dash)
+                {
+                    AkSoundEngine.PostEvent("StopEnemyDash", gameObject);
+                }
                 ChangeAction(AiAction.LookAround, GetRandomDuration(IdleChangeDuration));
                 return;
             }

@@ -106,7 +106,8 @@ public class FollowCam : MonoBehaviour
 
             yield return null;
         }
-        while (inCurveT < inCurve.length)
+        // Plays up to the last key's time; an empty curve has none.
+        while (inCurve.length > 0 && inCurveT < inCurve[inCurve.length - 1].time)
         {
             inCurveT += Time.unscaledDeltaTime;
             float ofs = inCurve.Evaluate(inCurveT);

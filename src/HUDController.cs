@@ -65,8 +65,8 @@ public class HUDController : MonoBehaviour
         if (ScoreManager.Instance.IsRecordingCombo)
         {
             // Text is filled before the panel is shown so it never appears with stale values for a
-            // frame.
-            if (!ComboPanel.gameObject.activeSelf)
+            // frame, and again when a combo starts while the last one's panel is counting down.
+            if (!ComboPanel.gameObject.activeSelf || comboTimer < 1.0f)
             {
                 MultiplierText.text = "x" + ScoreManager.Instance.ComboMultiplier.ToString();
                 PotentialScoreText.text = ScoreManager.Instance.ComboScore.ToString();

@@ -75,7 +75,11 @@ public class LevelController : MonoBehaviour
         SceneManager.sceneLoaded -= OnSceneLoaded;
 
         Enemies.Clear();
-        Instance = null;
+        // A duplicate that returned early in Awake leaves the live controller as Instance.
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     public static void RegisterEnemy(Enemy Enemy)

@@ -85,6 +85,8 @@ namespace UnityEngine
         /// <summary>The number of keys.</summary>
         public int length => Keys.Length;
 
+        public Keyframe this[int index] => Keys[index];
+
         public float Evaluate(float time)
         {
             if (Keys.Length == 0)

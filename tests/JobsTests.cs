@@ -50,6 +50,11 @@ public class JobsTests : GameTest
         Assert.Contains("Scene_01", Output.ToString());
         Assert.Equal(2, LevelController.Instance.Enemies.Count);
 
+        LevelController live = LevelController.Instance;
+        Object.Destroy(new GameObject("Spare").AddComponent<LevelController>().gameObject);
+        Engine.Frame();
+        Assert.Same(live, LevelController.Instance);
+
         Vector3 start = Find<Enemy>("EnemyL1B").transform.position;
         Engine.Run(6);
         Assert.Contains("EnemyL1B (EnemyL1) : LookAround", Output.ToString());
@@ -72,6 +77,26 @@ public class JobsTests : GameTest
         Assert.Equal(4, Find<Player>("Player").HealthPoints);
         Assert.False(HUDController.Instance.health[0].enabled);
         Assert.True(HUDController.Instance.health[1].enabled);
+    }
+
+    [Fact]
+    public void AnEnemyThatBreaksOffItsAttackAtAnObstaclePutsItsWeaponAway()
+    {
+        StartLevel();
+        FreezeEnemies();
+        Enemy enemy = Scenes.MakeEnemy<EnemyL1>("Hunter", new Vector3(0, 0, 4), 180);
+        while (!Output.ToString().Contains("Hunter (EnemyL1) : Attacking"))
+        {
+            Engine.Frame();
+        }
+        GameObject rock = new GameObject("Rock");
+        rock.layer = Scenes.ObstacleLayer;
+        rock.transform.position = enemy.transform.position + enemy.transform.forward + Vector3.up;
+        rock.AddComponent<SphereCollider>().radius = 0.2f;
+        Engine.Frame();
+
+        Assert.EndsWith("Hunter (EnemyL1) : LookAround", Output.ToString().TrimEnd());
+        Assert.False(enemy.Weapon.gameObject.activeSelf);
     }
 
     [Fact]
@@ -104,6 +129,12 @@ public class JobsTests : GameTest
 
         Hold("Attack", 0.9f);
         Assert.InRange(camera.position.y, 7.5f, 7.8f);
+
+        // Two keys over four seconds play to the last key's time.
+        camera.GetComponent<FollowCam>().chargeCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(4, -0.8f));
+        Engine.Run(1);
+        Hold("Attack", 3.5f);
+        Assert.InRange(camera.position.y, 7.25f, 7.35f);
     }
 
     [Fact]
