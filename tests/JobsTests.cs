@@ -85,7 +85,8 @@ public class JobsTests : GameTest
         StartLevel();
         FreezeEnemies();
         Enemy enemy = Scenes.MakeEnemy<EnemyL1>("Hunter", new Vector3(0, 0, 4), 180);
-        while (!Output.ToString().Contains("Hunter (EnemyL1) : Attacking"))
+        // Bounded at ten seconds of frames, so an enemy that never attacks fails the test.
+        for (int frame = 0; frame < 600 && !Output.ToString().Contains("Hunter (EnemyL1) : Attacking"); frame++)
         {
             Engine.Frame();
         }
