@@ -91,7 +91,7 @@ public class Enemy : Entity
         LevelController.RegisterEnemy(this);
         base.Awake();
         // Starts idle for 75 to 125% of IdleChangeDuration; with 2 that is 1.5 to 2.5 s.
-        ChangeAction(AiAction.Idle, GetRandomDuration(IdleChangeDuration, 0.75f, 1.25f));
+        ChangeAction(AiAction.Idle, GetRandomDuration(IdleChangeDuration));
     }
 
     protected override void OnDestroy()
@@ -391,7 +391,7 @@ public class Enemy : Entity
 
         // Integer Random.Range excludes the max, so this yields 0 to 2, or 1 to 2 when CanIdle is
         // false.
-        AiAction NewAction = (AiAction)(Random.Range(CanIdle? 0 : 1, 3) + 0);
+        AiAction NewAction = (AiAction)Random.Range(CanIdle? 0 : 1, 3);
         ChangeAction(NewAction, GetRandomDuration(IdleChangeDuration));
     }
 
