@@ -100,8 +100,7 @@ public class FollowCam : MonoBehaviour
         {
             inCurveT += Time.unscaledDeltaTime;
             outCurveT += Time.unscaledDeltaTime;
-            float crossFade = EvaluateCrossFadeCurve(inCurveT / crossfadeTime);
-            currentYOffset = crossFade;
+            currentYOffset = EvaluateCrossFadeCurve(inCurveT / crossfadeTime);
             SetPositionWithOffset();
 
             yield return null;
@@ -110,8 +109,7 @@ public class FollowCam : MonoBehaviour
         while (inCurve.length > 0 && inCurveT < inCurve[inCurve.length - 1].time)
         {
             inCurveT += Time.unscaledDeltaTime;
-            float ofs = inCurve.Evaluate(inCurveT);
-            currentYOffset = ofs;
+            currentYOffset = inCurve.Evaluate(inCurveT);
             SetPositionWithOffset();
             yield return null;
         }
