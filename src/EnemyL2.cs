@@ -12,7 +12,7 @@ public class EnemyL2 : Enemy
             Vector3 directionToPlayer = (entity.transform.position - transform.position).normalized;
             // Blocks when the player lies within half of BlockAngle of forward; the default 180
             // blocks the whole front half.
-            bool successBlock = !(Vector3.Dot(transform.forward, directionToPlayer) < Mathf.Cos(Mathf.Deg2Rad * BlockAngle / 2));
+            bool successBlock = Vector3.Dot(transform.forward, directionToPlayer) >= Mathf.Cos(Mathf.Deg2Rad * BlockAngle / 2);
             if (successBlock)
             {
                 // fire back
